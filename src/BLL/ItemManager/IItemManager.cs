@@ -1,0 +1,16 @@
+using System.Collections.ObjectModel;
+using Indbo.Models;
+
+namespace Indbo.BLL.ItemManager
+{
+    public interface IItemManager
+    {
+        bool StoreItems(ObservableCollection<Item> items);
+        bool StoreItems(string fileName, ObservableCollection<Item> item);
+        ObservableCollection<Item> LoadItems();
+        ObservableCollection<Item> LoadItemsFromLastSavedDB();
+        ObservableCollection<Item> LoadItems(string fileName);
+        ObservableCollection<Item> LoadItemsFromCsv(string fileName);
+        void MakeDummyItems();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace Indbo.ViewModels
+{
+    public interface IShellViewModel
+    {
+        void ShowFileNameInTitle(string fileName);
+    }
+}
