@@ -1,11 +1,12 @@
 using Indbo.Core.Dialog;
-using Indbo.Properties;
 using System;
 using System.Windows;
 using Util;
 
 namespace Indbo.ViewModels
 {
+    using Indbo.Properties;
+
     /// <summary>
     /// Dialog that chooses which item columns and pictures the HTML report shows; each choice is
     /// stored in the registry as its own value under "IndboCore", named "HtmlReport." plus the

@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using Indbo.BLL.GroupManager;
 using Indbo.Core.Dialog;
 using Indbo.Models;
-using Indbo.Properties;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -11,6 +10,8 @@ using System.Windows;
 
 namespace Indbo.ViewModels
 {
+    using Indbo.Properties;
+
     /// <summary>
     /// Dialog that edits the item groups as plain text, one group per line, and announces the
     /// change once it is saved.

@@ -2,13 +2,14 @@ using Caliburn.Micro;
 using Indbo.BLL.LocationManager;
 using Indbo.Core.Dialog;
 using Indbo.Models;
-using Indbo.Properties;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
 
 namespace Indbo.ViewModels
 {
+    using Indbo.Properties;
+
     /// <summary>
     /// Dialog that edits the storage locations as plain text, one location per line, and announces
     /// the change once it is saved.

@@ -10,11 +10,12 @@ using Indbo.BLL.LocationManager;
 using Indbo.Core.Dialog;
 using Indbo.Factories;
 using Indbo.Models;
-using Indbo.Properties;
 using Microsoft.Win32;
 using Util;
 namespace Indbo.ViewModels
 {
+    using Indbo.Properties;
+
     public class ItemEditViewModel : DialogBaseViewModel
     {
         private Item selectedItem;
