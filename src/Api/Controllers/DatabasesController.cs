@@ -71,6 +71,7 @@ public class DatabasesController( IDatabaseManager databaseManager ) : Controlle
         => exception is IOException
             or InvalidOperationException
             or FormatException
+            or InvalidDataException
             or XmlException
             or SqliteException;
 }
