@@ -99,9 +99,9 @@ public class GroupHttpService : IGroupManager
             {
                 var parts = line.Split(' ', 2);
                 // Parsed like BuildDictionary. The index counts only non-empty lines, and a line
-                // with no space becomes the whole name.
+                // with no leading number becomes the whole name.
                 int number = parts.Length == 2 && int.TryParse(parts[0], out var n) ? n : index;
-                var name = parts.Length == 2 ? parts[1] : line;
+                var name = parts.Length == 2 && int.TryParse(parts[0], out _) ? parts[1] : line;
                 return new GroupDto { Number = number, Name = name };
             })
             .Where(x => !string.IsNullOrWhiteSpace(x.Name))

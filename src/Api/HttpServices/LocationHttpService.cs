@@ -77,7 +77,7 @@ namespace Indbo.Api.HttpServices
                 {
                     var parts = line.Split(' ', 2);
                     int number = parts.Length == 2 && int.TryParse(parts[0], out int n) ? n : index;
-                    string name = parts.Length == 2 ? parts[1] : line;
+                    string name = parts.Length == 2 && int.TryParse(parts[0], out _) ? parts[1] : line;
                     return new LocationDto { Number = number, Name = name };
                 })
                 .Where(x => !string.IsNullOrWhiteSpace(x.Name))
