@@ -42,5 +42,5 @@ public static class Registry
     }
 
     private static string KeyFile(string key) =>
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Util", "Registry", key + ".json");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "Util", "Registry", key + ".json");
 }
