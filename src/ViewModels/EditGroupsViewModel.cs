@@ -27,7 +27,7 @@ namespace Indbo.ViewModels
           IEventAggregator eventAggregator)
         {
             ShowCloseButton = false;
-            DisplayName = Resources.AboutTitle;
+            DisplayName = Resources.EditGrouspName;
             this.groupManager = groupManager;
             this.eventAggregator = eventAggregator;
         }

@@ -26,7 +26,7 @@ namespace Indbo.ViewModels
           IEventAggregator eventAggregator)
         {
             ShowCloseButton = false;
-            DisplayName = Resources.AboutTitle;
+            DisplayName = Resources.EditLocationsGroupName;
             this.locationManager = locationManager;
             this.eventAggregator = eventAggregator;
 

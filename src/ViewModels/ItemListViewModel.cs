@@ -148,8 +148,6 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
         // The revision is taken before loading, so a change made during the load shows up as a new
         // revision on the next tick instead of being missed.
         lastKnownDatabaseRevision = databaseManager.GetDataRevision();
-        // Items is replaced with a new collection, so any filter set through FilterData stays on
-        // the old collection's default view until FilterData runs again.
         Items = itemManager.LoadItems();
         // Groups and locations are imported before the text mapping because the mapping looks up
         // each item's number in the freshly loaded tables.
@@ -158,6 +156,7 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
         locationManager.ImportLocationsFromCsv("lastSavedDbDir");
         MapLocationToTextForItems();
         NotifyOfPropertyChange(() => Items);
+        FilterData();
         UpdateStatusBar(Properties.Resources.StatusBarMessageLoadItems);
         shellViewModel.ShowFileNameInTitle(databaseManager.ActiveDatabasePath);
     }
