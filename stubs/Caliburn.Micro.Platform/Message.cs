@@ -1,4 +1,4 @@
-// Stand-in for Caliburn.Micro's Message.Attach (WPF package, not served here), for the one form the
+// Stand-in for Caliburn.Micro's Message.Attach (WPF package, not served here), for the two forms the
 // views use: "[Event E] = [Action M]" or "[Event E] = [Action M($eventArgs)]". Event E of the
 // element calls method M of its DataContext, with the event's arguments where $eventArgs is given.
 using System.Reflection;
