@@ -34,6 +34,11 @@ public sealed class IndboService : IDisposable
 
     public string Documents => Path.Combine(Home, "Documents");
 
+    /// <summary>The service's own group and location managers, as App keeps them.</summary>
+    public IGroupManager RealGroupManager { get; private set; }
+
+    public ILocationManager RealLocationManager { get; private set; }
+
     public static IndboService Started()
     {
         var service = new IndboService();
@@ -51,8 +56,8 @@ public sealed class IndboService : IDisposable
         var sqliteGroupRepository = new SqliteGroupRepository(database);
         var sqliteLocationRepository = new SqliteLocationRepository(database);
         IItemManager itemManager = new ItemManager(itemRepository);
-        IGroupManager groupManager = new GroupManager(sqliteGroupRepository);
-        ILocationManager locationManager = new LocationManager(sqliteLocationRepository);
+        RealGroupManager = new GroupManager(sqliteGroupRepository);
+        RealLocationManager = new LocationManager(sqliteLocationRepository);
 
         apiHost = Host.CreateDefaultBuilder()
             .ConfigureWebHostDefaults(web =>
@@ -60,9 +65,9 @@ public sealed class IndboService : IDisposable
                 web.UseUrls("http://localhost:5050");
                 web.ConfigureServices(services =>
                 {
-                    services.AddSingleton(groupManager);
+                    services.AddSingleton(RealGroupManager);
                     services.AddSingleton(itemManager);
-                    services.AddSingleton(locationManager);
+                    services.AddSingleton(RealLocationManager);
                     services.AddSingleton<IDatabaseManager>(databaseManager);
                     services.AddControllers()
                         .AddApplicationPart(typeof(Api.Controllers.ItemsController).Assembly)

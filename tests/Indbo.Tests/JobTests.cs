@@ -52,6 +52,8 @@ public class JobTests
         Assert.Equal("05 Køkken", new GroupHttpService().MapGroupFromNumberToString(5));
         Assert.Equal(6, new LocationHttpService().GetLocationCount());
         Assert.True(database.GetDataRevision() > 0);
+        Assert.Equal(new GroupHttpService().GroupItemStringDictionary, service.RealGroupManager.GroupItemStringDictionary);
+        Assert.Equal(new LocationHttpService().LocationItemStringDictionary, service.RealLocationManager.LocationItemStringDictionary);
     }
 
     [Fact]

@@ -50,10 +50,7 @@ namespace Indbo.BLL.GroupManager
             groupRepository.CreateGroupsFromCsv(groupsFromTextFile);
         }
 
-        /// <summary>
-        /// The save and GetGroupCount read the repository's dictionary, not this property.
-        /// </summary>
-        public Dictionary<int, string> GroupItemStringDictionary { get; }
+        public Dictionary<int, string> GroupItemStringDictionary => groupRepository.GroupItemStringDictionary;
 
         public List<string> GetGroupsAsList()
         {

@@ -44,10 +44,7 @@ namespace Indbo.BLL.LocationManager
             locationRepository.CreateLocationsFromCsv(locationsFromTextFile);
         }
 
-        /// <summary>
-        /// The save and GetLocationCount read the repository's dictionary, not this property.
-        /// </summary>
-        public Dictionary<int, string> LocationItemStringDictionary { get; }
+        public Dictionary<int, string> LocationItemStringDictionary => locationRepository.LocationItemStringDictionary;
 
         public List<string> GetLocationsAsList()
         {
