@@ -101,6 +101,10 @@ public class JobTests
             groups.SaveGroups(string.Join(Environment.NewLine, saved.Where(line => !line.StartsWith("08")))));
         Assert.Equal("Cannot remove group 8 while items still use it.", error.Message);
         Assert.Equal(saved, new GroupHttpService().GetGroupsAsList());
+
+        service.Stop();
+        Assert.Throws<HttpRequestException>(() => groups.ImportGroupsFromCsv("lastSavedDbDir"));
+        Assert.Equal(saved, groups.GetGroupsAsList());
     }
 
     [Fact]

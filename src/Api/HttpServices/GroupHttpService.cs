@@ -23,8 +23,7 @@ public class GroupHttpService : IGroupManager
 
     public GroupHttpService()
     {
-        // Construction makes a blocking request. If the API cannot be reached, the cache starts
-        // empty.
+        // Construction makes a blocking request. If the API cannot be reached, it throws.
         RefreshCache();
     }
 
@@ -36,26 +35,19 @@ public class GroupHttpService : IGroupManager
 
     private List<string> FetchListFromApi()
     {
-        try
-        {
-            var request = new HttpRequestMessage(HttpMethod.Get, BaseUrl);
-            using var response = _client.Send(request);
+        // Any failure, including a timeout or bad JSON, throws and leaves the cache as it was, so
+        // a later save never sends an empty list in place of the stored groups.
+        var request = new HttpRequestMessage(HttpMethod.Get, BaseUrl);
+        using var response = _client.Send(request);
 
-            if (!response.IsSuccessStatusCode)
-                return [];
+        response.EnsureSuccessStatusCode();
 
-            var json = new StreamReader(response.Content.ReadAsStream()).ReadToEnd();
-            var options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
-            var groups = JsonSerializer.Deserialize<List<GroupDto>>(json, options) ?? [];
-            // Numbers are padded to two digits, and a negative number is replaced by its list
-            // index. {3, "Tools"} gives "03 Tools"; {-1, "X"} at index 0 gives "00 X".
-            return groups.Select((x, index) => $"{(x.Number >= 0 ? x.Number : index):00} {x.Name}").ToList();
-        }
-        catch
-        {
-            // Any failure, including a timeout or bad JSON, yields an empty list.
-            return [];
-        }
+        var json = new StreamReader(response.Content.ReadAsStream()).ReadToEnd();
+        var options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
+        var groups = JsonSerializer.Deserialize<List<GroupDto>>(json, options) ?? [];
+        // Numbers are padded to two digits, and a negative number is replaced by its list
+        // index. {3, "Tools"} gives "03 Tools"; {-1, "X"} at index 0 gives "00 X".
+        return groups.Select((x, index) => $"{(x.Number >= 0 ? x.Number : index):00} {x.Name}").ToList();
     }
 
     private void BuildDictionary(List<string> list)

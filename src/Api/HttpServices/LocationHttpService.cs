@@ -27,22 +27,16 @@ namespace Indbo.Api.HttpServices
 
         private List<string> FetchListFromApi()
         {
-            try
-            {
-                var httpRequest = new HttpRequestMessage(HttpMethod.Get, BaseUrl);
-                using var response = _client.Send(httpRequest);
-                if (response.IsSuccessStatusCode)
-                {
-                    var stream = response.Content.ReadAsStream();
-                    string json = new StreamReader(stream).ReadToEnd();
-                    var options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
-                    var dtos = JsonSerializer.Deserialize<List<LocationDto>>(json, options) ?? new();
-                    return dtos.Select((x, index) =>
-                        $"{(x.Number >= 0 ? x.Number : index):00} {x.Name}").ToList();
-                }
-            }
-            catch { }
-            return new List<string>();
+            // A failure throws and leaves the cache as it was, as in the group client.
+            var httpRequest = new HttpRequestMessage(HttpMethod.Get, BaseUrl);
+            using var response = _client.Send(httpRequest);
+            response.EnsureSuccessStatusCode();
+            var stream = response.Content.ReadAsStream();
+            string json = new StreamReader(stream).ReadToEnd();
+            var options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
+            var dtos = JsonSerializer.Deserialize<List<LocationDto>>(json, options) ?? new();
+            return dtos.Select((x, index) =>
+                $"{(x.Number >= 0 ? x.Number : index):00} {x.Name}").ToList();
         }
 
         private void BuildDictionary(List<string> list)
