@@ -308,6 +308,7 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
         WindowManager windowManager = new WindowManager();
         var itemEditViewModel = new ItemEditViewModel(Items, groupManager, locationManager);
         itemEditViewModel.SetCreateItemMode(true);
+        var itemCount = Items.Count;
         // Set before the dialog opens and cleared in finally so the revision timer never reloads
         // Items while the editor holds a reference to them.
         isEditingItem = true;
@@ -320,8 +321,13 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
             isEditingItem = false;
         }
 
-        // Storing happens whether the dialog was confirmed or cancelled; on success the last item
-        // is selected as the one just created.
+        // A cancelled dialog adds no item, and nothing is stored or selected; on success the last
+        // item is selected as the one just created.
+        if (Items.Count == itemCount)
+        {
+            return;
+        }
+
         if (itemManager.StoreItems(Items))
         {
             SelectedItem = Items.Last();
@@ -394,9 +400,8 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
             SelectedItem.Weblink2,
             SelectedItem.Weblink3);
 
-        // Only the group text is mapped here; LocationAsText of the copy is left as the factory
-        // sets it until the next reload or location update.
         copiedItem.GroupAsText = groupManager.MapGroupFromNumberToString(copiedItem.Group);
+        copiedItem.LocationAsText = locationManager.MapLocationFromNumberToString(copiedItem.Location);
         Items.Add(copiedItem);
 
         if (itemManager.StoreItems(Items))
@@ -570,7 +575,7 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
             string tempPath = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "IndboDB.html");
             var tempItems = new ObservableCollection<Item>();
             // The view filter is removed before the report is built, and FilterData restores it
-            // after the file has been opened.
+            // once the file has been opened or the opening failed.
             filteredView = CollectionViewSource.GetDefaultView(Items);
             filteredView.Filter = null;        
             tempItems.Clear();
@@ -591,12 +596,12 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
             try
             {
                 System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo { FileName = file, UseShellExecute = true });
-                FilterData();
             }
             catch (Exception e)
             {
                 MessageBox.Show(e.Message + "fil:" + file, Properties.Resources.ErrorTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
             }
+            FilterData();
         }
     }
 }
