@@ -442,12 +442,13 @@ namespace Indbo.ViewModels
         }
         /// <summary>
         /// Builds a new item from the current fields and adds it to the shared collection. Its
-        /// group text is filled in from the group number.
+        /// group and location texts are filled in from their numbers.
         /// </summary>
         private void CreateNewItem()
         {
             Item newItem = ItemFactory.CreateItem(Number, ItemName, Group, Product, Model, Date,  NumberOfItems, Price, PriceToday, Location, Supplier, Description, Note, SerialNumber, PictureLink, Picture2Link, DocumentLink, Weblink, Weblink2, Weblink3);
             newItem.GroupAsText = groupManager.MapGroupFromNumberToString(newItem.Group);
+            newItem.LocationAsText = locationManager.MapLocationFromNumberToString(newItem.Location);
             items.Add(newItem);
         }   
         /// <summary>
@@ -520,17 +521,20 @@ namespace Indbo.ViewModels
         /// </summary>
         public bool CanShowPictureLink => selectedItem != null && selectedItem.PictureLink != null && selectedItem.PictureLink != "";
         /// <summary>
-        /// Copies the edited path onto the selected item, then opens it with the shell so the
-        /// default program for that file type is used.
+        /// Copies the edited path onto the selected item, if there is one (not in create mode),
+        /// then opens it with the shell so the default program for that file type is used.
         /// </summary>
         public void ShowPictureLink()
         {
             try
             {
-                selectedItem.PictureLink = PictureLink;
+                if (selectedItem != null)
+                {
+                    selectedItem.PictureLink = PictureLink;
+                }
                 ProcessStartInfo startInfo = new()
                 {
-                    FileName = selectedItem.PictureLink,
+                    FileName = PictureLink,
                     UseShellExecute = true
                 };
                 // UseShellExecute is needed so that a document path or a web address opens in its
@@ -550,12 +554,15 @@ namespace Indbo.ViewModels
         {
             try
             {
-                // As with the first picture, the edited value is copied onto the item before it is
-                // opened.
-                selectedItem.Picture2Link = Picture2Link;
+                // As with the first picture, the edited value is copied onto the item, if there
+                // is one, before it is opened.
+                if (selectedItem != null)
+                {
+                    selectedItem.Picture2Link = Picture2Link;
+                }
                 ProcessStartInfo startInfo = new()
                 {
-                    FileName = selectedItem.Picture2Link,
+                    FileName = Picture2Link,
                     UseShellExecute = true
                 };
                 Process.Start(startInfo);
@@ -573,7 +580,7 @@ namespace Indbo.ViewModels
         {
             try{
                 OpenFileDialog openFileDialog = new OpenFileDialog { Multiselect = false };
-                openFileDialog.Filter = "Document Files|*.doc;*.docx;*.html;*.xls,*.xlsx;*.pdf;*.ppt|All Files|*.*";
+                openFileDialog.Filter = "Document Files|*.doc;*.docx;*.html;*.xls;*.xlsx;*.pdf;*.ppt|All Files|*.*";
                 string lastSavedDocumentDirectory = Util.Registry.ReadKeyValueFromRegistry("IndboCore", "LastSavedDocumentDirectory");
                 if (lastSavedDocumentDirectory != "")
                 {
