@@ -110,8 +110,9 @@ public class GroupRepository : IGroupRepository
                     Directory.CreateDirectory(Path.GetDirectoryName(fileName));
                     Console.WriteLine("The directory was created successfully at {0}.", Directory.GetCreationTime(Path.GetDirectoryName(fileName)));
                 }
-                // A missing file is recreated from the last text read, if there is one.
-                if (groupsAsStrings.Length > 0)
+                // A missing group file is recreated from the last text read, if there is one;
+                // any other missing file is not imported.
+                if (groupsAsStrings.Length > 0 && fileName == GetCurrentGroupFile())
                 {
                     SaveGroups(groupsAsStrings);
                     return true;

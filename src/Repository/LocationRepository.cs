@@ -102,7 +102,7 @@ public class LocationRepository : ILocationRepository
                     Directory.CreateDirectory(Path.GetDirectoryName(fileName));
                     Console.WriteLine("The directory was created successfully at {0}.", Directory.GetCreationTime(Path.GetDirectoryName(fileName)));
                 }
-                if (locationsAsStrings.Length > 0)
+                if (locationsAsStrings.Length > 0 && fileName == GetCurrentLocationFile())
                 {
                     SaveLocationsToFile(locationsAsStrings);
                     return true;

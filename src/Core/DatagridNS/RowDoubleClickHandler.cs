@@ -46,7 +46,8 @@ namespace Indbo.Core.DatagridNS
         public static readonly DependencyProperty MethodNameProperty =
             DependencyProperty.RegisterAttached("MethodName", typeof(string), typeof(RowDoubleClickHandler), new PropertyMetadata((o, e) =>
             {
-                if (o is DataGrid dataGrid)
+                // The row handlers are hooked once per grid; a later name is read at click time.
+                if (o is DataGrid dataGrid && e.OldValue == null)
                 {
                     new RowDoubleClickHandler(dataGrid);
                 }

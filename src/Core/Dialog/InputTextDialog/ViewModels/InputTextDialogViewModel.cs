@@ -19,8 +19,6 @@ namespace Indbo.Core.Dialog.InputTextDialog.ViewModels
             TextLabel = "DummyText";
             Title    = "Get Text";
             ShowCloseButton = false;
-            // Replaces the title set above, because Title and DisplayName share one value.
-            DisplayName = "xxx";
         }
         #endregion
 
