@@ -242,7 +242,7 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
 
     public async Task AKeyWasPressed(System.Windows.Input.KeyEventArgs keyArgs)
     {
-        if (keyArgs.Key == System.Windows.Input.Key.Enter)
+        if (keyArgs.Key == System.Windows.Input.Key.Enter && CanEditItem)
         {
             await EditItem();
         }
