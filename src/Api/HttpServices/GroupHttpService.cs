@@ -35,8 +35,7 @@ public class GroupHttpService : IGroupManager
 
     private List<string> FetchListFromApi()
     {
-        // Any failure, including a timeout or bad JSON, throws and leaves the cache as it was, so
-        // a later save never sends an empty list in place of the stored groups.
+        // Any failure, including a timeout or bad JSON, throws and leaves the cache as it was.
         var request = new HttpRequestMessage(HttpMethod.Get, BaseUrl);
         using var response = _client.Send(request);
 
