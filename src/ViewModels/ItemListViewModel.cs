@@ -99,8 +99,7 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
         MapGroupToTextForItems();
         locationManager.ImportLocationsFromCsv("lastSavedDbDir");
         MapLocationToTextForItems();
-        string temp = databaseManager.ActiveDatabasePath;
-        shellViewModel.ShowFileNameInTitle(temp); // parameter fileName
+        shellViewModel.ShowFileNameInTitle(databaseManager.ActiveDatabasePath);
 
         // The database is polled every 10 seconds; a DispatcherTimer raises Tick on the UI thread.
         databaseRevisionTimer = new System.Windows.Threading.DispatcherTimer
@@ -237,7 +236,7 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
         databaseManager.SaveAs(fileName);
         NotifyOfPropertyChange(() => Items);
         UpdateStatusBar(Properties.Resources.StatusBarMessageSaveItemsAs + fileName);
-        shellViewModel.ShowFileNameInTitle(fileName); // parameter fileName
+        shellViewModel.ShowFileNameInTitle(fileName);
     }
 
     public async Task AKeyWasPressed(System.Windows.Input.KeyEventArgs keyArgs)
@@ -264,17 +263,17 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
     public void FilterData()
     {
         filteredView = CollectionViewSource.GetDefaultView(Items);
-        filteredView.Filter = CustomerFilter;
+        filteredView.Filter = ItemFilter;
     }
 
     /// <summary>
     /// Matching is a case-sensitive ordinal Contains; an empty SearchFilter matches every item.
     /// Numbers and the date are matched as text in the current culture's format.
     /// </summary>
-    private bool CustomerFilter(object item1)
+    private bool ItemFilter(object listEntry)
     {
         // Items of any other type would give null here and throw on the first property access.
-        Item item = item1 as Item;
+        Item item = listEntry as Item;
         if (item.GroupAsText != null && item.GroupAsText.Contains(SearchFilter)) return true;
         if (item.Date.ToString().Contains(SearchFilter)) return true;
         if (item.Name != null && item.Name.Contains(SearchFilter)) return true;
@@ -447,7 +446,7 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
         }
     }
 
-    public bool CanShowPicture => (selectedItem != null && selectedItem.PictureLink != null && selectedItem.PictureLink != "") ? true : false;
+    public bool CanShowPicture => (selectedItem != null && selectedItem.PictureLink != null && selectedItem.PictureLink != "");
 
     public void ShowPicture()
     {
@@ -461,7 +460,7 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
         }
     }
 
-    public bool CanShowPicture2 => (selectedItem != null && selectedItem.Picture2Link != null && selectedItem.Picture2Link != "") ? true : false;
+    public bool CanShowPicture2 => (selectedItem != null && selectedItem.Picture2Link != null && selectedItem.Picture2Link != "");
 
     public void ShowPicture2()
     {
@@ -475,7 +474,7 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
         }
     }
 
-    public bool CanShowDocumentLink => (selectedItem != null && selectedItem.DocumentLink != null && selectedItem.DocumentLink != "") ? true : false;
+    public bool CanShowDocumentLink => (selectedItem != null && selectedItem.DocumentLink != null && selectedItem.DocumentLink != "");
 
     public void ShowDocumentLink()
     {
@@ -489,7 +488,7 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
         }
     }
 
-    public bool CanShowLink => (selectedItem != null && selectedItem.Weblink != null && selectedItem.Weblink != "") ? true : false;
+    public bool CanShowLink => (selectedItem != null && selectedItem.Weblink != null && selectedItem.Weblink != "");
 
     public void ShowLink()
     {
@@ -503,7 +502,7 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
         }
     }
 
-    public bool CanShowLink2 => (selectedItem != null && selectedItem.Weblink2 != null && selectedItem.Weblink2 != "") ? true : false;
+    public bool CanShowLink2 => (selectedItem != null && selectedItem.Weblink2 != null && selectedItem.Weblink2 != "");
 
     public void ShowLink2()
     {
@@ -517,7 +516,7 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
         }
     }
 
-    public bool CanShowLink3 => (selectedItem != null && selectedItem.Weblink3 != null && selectedItem.Weblink3 != "") ? true : false;
+    public bool CanShowLink3 => (selectedItem != null && selectedItem.Weblink3 != null && selectedItem.Weblink3 != "");
 
     public void ShowLink3()
     {
@@ -572,26 +571,24 @@ public class ItemListViewModel : Screen, IHandle<GroupsUpdatedEventInfo>, IHandl
         if (result.HasValue && result.Value)
         {
             // The report always overwrites the same file in the user's Documents folder.
-            string tempPath = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "IndboDB.html");
-            var tempItems = new ObservableCollection<Item>();
+            string file = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "IndboDB.html");
+            var reportItems = new ObservableCollection<Item>();
             // The view filter is removed before the report is built, and FilterData restores it
             // once the file has been opened or the opening failed.
             filteredView = CollectionViewSource.GetDefaultView(Items);
             filteredView.Filter = null;        
-            tempItems.Clear();
             // The report holds exactly the items that match the current SearchFilter, in
             // collection order.
             foreach (var item in Items)
             {
-                if (CustomerFilter(item))
+                if (ItemFilter(item))
                 {
-                    tempItems.Add(item);
+                    reportItems.Add(item);
                 }
             }
 
-            string str = HTMLTableHelper.GetHtmlTable(tempItems.ToList(), defineReport);
-            string file = Path.Combine(tempPath);
-            File.WriteAllText(file, str);
+            string html = HTMLTableHelper.GetHtmlTable(reportItems.ToList(), defineReport);
+            File.WriteAllText(file, html);
 
             try
             {
