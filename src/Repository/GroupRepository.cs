@@ -92,9 +92,9 @@ public class GroupRepository : IGroupRepository
                 // can be written back below.
                 groupsAsStrings = "";
                 List<string> groups = [.. File.ReadLines(fileName, Encoding.GetEncoding("iso-8859-1"))];
-                if (groups is not null && groups.Count > 0)
+                if (groups.Count > 0)
                 {
-                    groups?.ForEach(text =>
+                    groups.ForEach(text =>
                     {
                         groupsAsStrings += text;
                         groupsAsStrings += System.Environment.NewLine;
@@ -119,9 +119,9 @@ public class GroupRepository : IGroupRepository
                 }
             }
         }
-        catch (Exception E)
+        catch (Exception ex)
         {
-            MessageBox.Show(E.Message.ToString());
+            MessageBox.Show(ex.Message);
             return false;
         }
         return false;

@@ -6,9 +6,9 @@ namespace Indbo.Repository
     {
         bool ImportLocationsFromCsv(string fileName);
 
-        void SaveLocationsToFile(string groupsToSave);
+        void SaveLocationsToFile(string locationsToSave);
 
-        void CreateLocationsFromCsv(List<string> groupsFromTextFile);
+        void CreateLocationsFromCsv(List<string> locationsFromTextFile);
         Dictionary<int, string> LocationItemStringDictionary { get; }
         List<string> GetLocationsAsList();
         string MapLocationFromNumberToString(int number);

@@ -84,9 +84,9 @@ public class LocationRepository : ILocationRepository
                 // file.
                 locationsAsStrings = "";
                 List<string> locations = [.. File.ReadLines(fileName, Encoding.GetEncoding("iso-8859-1"))];
-                if (locations is not null && locations.Count > 0)
+                if (locations.Count > 0)
                 {
-                    locations?.ForEach(text =>
+                    locations.ForEach(text =>
                     {
                         locationsAsStrings += text;
                         locationsAsStrings += System.Environment.NewLine;
@@ -109,9 +109,9 @@ public class LocationRepository : ILocationRepository
                 }
             }
         }
-        catch (Exception E)
+        catch (Exception ex)
         {
-            MessageBox.Show(E.Message.ToString());
+            MessageBox.Show(ex.Message);
             return false;
         }
         return false;

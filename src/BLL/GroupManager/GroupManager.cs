@@ -28,8 +28,8 @@ namespace Indbo.BLL.GroupManager
         {
             // Joins the repository's lines with the platform newline. An empty dictionary saves an
             // empty string.
-            var newSaveString = groupRepository.GroupItemStringDictionary.Select(kvp => kvp.Value);
-            var groupsText = string.Join(Environment.NewLine, newSaveString);
+            var groupLines = groupRepository.GroupItemStringDictionary.Select(kvp => kvp.Value);
+            var groupsText = string.Join(Environment.NewLine, groupLines);
             groupRepository.SaveGroups(groupsText);
         }
 

@@ -6,12 +6,12 @@ namespace Indbo.BLL.LocationManager
     {
         bool ImportLocationsFromCsv(string fileName);
         void SaveCurrentLocationsToFile();
-        void SaveLocationsToFile(string groupsToSave);
-        void CreateLocationsFromCsv(List<string> groupsFromTextFile);
+        void SaveLocationsToFile(string locationsToSave);
+        void CreateLocationsFromCsv(List<string> locationsFromTextFile);
         Dictionary<int, string> LocationItemStringDictionary { get; }
         List<string> GetLocationsAsList();
         string MapLocationFromNumberToString(int number);
-        int MapLocationFromStringToNumber(string groupAsText);
+        int MapLocationFromStringToNumber(string locationAsText);
         int GetLocationCount();
     }
 }

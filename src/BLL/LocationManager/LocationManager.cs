@@ -29,8 +29,8 @@ namespace Indbo.BLL.LocationManager
             // Each dictionary value is a whole location line. Lines are joined with the platform
             // newline in enumeration order, so values A and B become "A" + NewLine + "B". An empty
             // dictionary saves an empty string.
-            var newSaveString = locationRepository.LocationItemStringDictionary.Select(kvp => kvp.Value);
-            var locationsText = string.Join(Environment.NewLine, newSaveString);
+            var locationLines = locationRepository.LocationItemStringDictionary.Select(kvp => kvp.Value);
+            var locationsText = string.Join(Environment.NewLine, locationLines);
             locationRepository.SaveLocationsToFile(locationsText);
         }
 
