@@ -69,7 +69,6 @@ namespace Indbo.Models
             Weblink = weblink;
             Weblink2 = weblink2;
             Weblink3 = weblink3;
-            Location = location;
         }
 
         [XmlElement("Number")]

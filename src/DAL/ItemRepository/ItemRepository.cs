@@ -113,13 +113,12 @@ public class ItemRepository : IItemRepository
                     // Items are numbered 0, 1, 2 in file order; the counter is shared through the
                     // closure.
                     items = new ObservableCollection<Item>(itemsAsCsvFile.ConvertAll(x => MapItemFromCsvToItem(count++, x)));
-                    fileName = "";
                 }
             }
-            catch (Exception E)
+            catch (Exception ex)
             {
                 // The full exception is shown, then rethrown so the caller still sees the failure.
-                MessageBox.Show(E.ToString());
+                MessageBox.Show(ex.ToString());
                 throw;
             }
         }
@@ -141,9 +140,7 @@ public class ItemRepository : IItemRepository
     public void MakeDummyItems()
     {
 
-        var itemsFromFile = new ObservableCollection<Item>();
-        // The empty collection created above is replaced by what the database holds.
-        itemsFromFile = LoadItems();
+        var itemsFromFile = LoadItems();
         if (itemsFromFile.Count == 0)
         {
 
