@@ -18,7 +18,7 @@ namespace Indbo.ViewModels
         {
             // Defaults must be in place before loading, because each registry read falls back to
             // the current property value when nothing usable is stored.
-            setShowAll(false);
+            SetShowAll(false);
             // Loading after the defaults means a first run, with nothing stored, shows the reduced
             // default set rather than all columns off.
             LoadReportSettings();
@@ -233,7 +233,7 @@ namespace Indbo.ViewModels
             set
             {
                 showAll = value;
-                setShowAll(value);
+                SetShowAll(value);
                 NotifyOfPropertyChange(() => ShowAll);
             }
         }
@@ -244,7 +244,7 @@ namespace Indbo.ViewModels
         /// Changing this subset also changes the fallback used for values missing from the
         /// registry.
         /// </summary>
-        private void setShowAll(bool enableAll)
+        private void SetShowAll(bool enableAll)
         {
             if (enableAll)
             {

@@ -31,7 +31,7 @@ namespace Indbo.ViewModels
         private string product;
         private string model;
         private double price;
-        private double priceToDay;
+        private double priceToday;
         private DateTime date;
         private int location;
         private string selectedLocationAsText;
@@ -229,13 +229,13 @@ namespace Indbo.ViewModels
         {
             get
             {
-                return priceToDay;
+                return priceToday;
             }
             set
             {
-                if (priceToDay != value)
+                if (priceToday != value)
                 {
-                    priceToDay = value;
+                    priceToday = value;
                     NotifyOfPropertyChange(() => PriceToday);
                 }
             }

@@ -103,10 +103,10 @@ namespace Indbo.Views
 				// Save orignalTransform
 				System.Windows.Media.Transform originalTransform = LayoutTransform;
    				// Save orignalBackground and set new Background.
-				System.Windows.Media.Brush temp;
+				System.Windows.Media.Brush originalBackground;
 				// The old background is restored after printing so the on-screen look is
 				// unchanged.
-				temp = Background;
+				originalBackground = Background;
    				Background = Brushes.White;
                 // Get Printer capabilities.
                 PrintCapabilities capabilities = printDlg.PrintQueue.GetPrintCapabilities(printDlg.PrintTicket);
@@ -131,7 +131,7 @@ namespace Indbo.Views
                 LayoutTransform = originalTransform;
 				// This must come after PrintVisual, because the print is taken from the visual as
 				// it is laid out at that moment.
-				Background = temp;
+				Background = originalBackground;
 				// Refresh constraints to allow resizing
 				this.UpdateLayout();               
             }     

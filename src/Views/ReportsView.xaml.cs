@@ -30,8 +30,8 @@ namespace Indbo.Views
 				// Save orignalTransform
 				System.Windows.Media.Transform originalTransform = this.LayoutTransform;
    				// Save orignalBackground and set new Background.
-				System.Windows.Media.Brush temp;
-				temp = this.Background;
+				System.Windows.Media.Brush originalBackground;
+				originalBackground = this.Background;
    				// A white background is set so the page does not print the screen background.
    				this.Background = Brushes.White;
                 // Get Printer capabilities.
@@ -57,7 +57,7 @@ namespace Indbo.Views
                 this.LayoutTransform = originalTransform;
 				// The background is restored only after PrintVisual, because printing uses the
 				// current visual state.
-				this.Background = temp;
+				this.Background = originalBackground;
 
 				// Refresh constraints to allow resizing
 				this.UpdateLayout();               

@@ -13,9 +13,6 @@ namespace Indbo.Core.Dialog.InputTextDialog.ViewModels
         /// </summary>
         public InputTextDialogViewModel()
         {
-            TextLabel = "Text:";
-
-            // This overrides the label set just above, so the dialog shows "DummyText".
             TextLabel = "DummyText";
             Title    = "Get Text";
             ShowCloseButton = false;
