@@ -49,7 +49,7 @@ namespace Indbo.ViewModels
             }
             catch (Exception ex)
             {
-                _ = MessageBox.Show(ex.Message.ToString());
+                _ = MessageBox.Show(ex.Message);
             }
         }
 

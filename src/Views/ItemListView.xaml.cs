@@ -41,7 +41,7 @@ private void PrintItems(object sender, RoutedEventArgs e)
 				// The scale fits the whole view onto one page, keeping its aspect ratio. For
 				// example, a 700x1000 imageable area and a 1400x800 view give min(0.5, 1.25) =
 				// 0.5.
-				SaveOldSettings(Items, out originalForeground, out originalBackground, out originalRowBackground, out originalAlternatingRowBackground, out originalTransform);
+				SaveOldSettings(Items, out originalBackground, out originalForeground, out originalRowBackground, out originalAlternatingRowBackground, out originalTransform);
 				
                 // Get Printer capabilities.
                 PrintCapabilities printCapabilities = printDlg.PrintQueue.GetPrintCapabilities(printDlg.PrintTicket);
@@ -64,7 +64,7 @@ private void PrintItems(object sender, RoutedEventArgs e)
 				printDlg.PrintVisual(Items, "Print list...");
 
 				// Restore Orientation and background.
-				RestoreSettings(Items, originalForeground, originalBackground, originalRowBackground, originalAlternatingRowBackground, originalTransform);
+				RestoreSettings(Items, originalBackground, originalForeground, originalRowBackground, originalAlternatingRowBackground, originalTransform);
             }     
         }
 		
